@@ -116,14 +116,14 @@ namespace PelriRex {
             UpdateIndexFile();
           }
 
-          if (_FilesModeIndex != null) {
+          if (_FilesModeIndex == null) {
             if (WithExternals) {
               _FilesModeIndex = WithExtFilesIndex;
             } // if WithExternals
             else {
               _FilesModeIndex = WithoutExtFilesIndex;
             } // else WithExternals
-          } // if _FilesModeIndex != null
+          } // if _FilesModeIndex == null
 
           theIndex = _FilesModeIndex;
         } // lock oLock
@@ -195,6 +195,7 @@ namespace PelriRex {
         lock (oLock) {
           if (_bWithExternals != value) {
             _FilesLookup = null;
+            _FilesModeIndex = null;
           } // if _bWithExternals != value
         } // lock oLock
         _bWithExternals = value;

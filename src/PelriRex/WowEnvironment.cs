@@ -45,7 +45,7 @@ namespace PelriRex
 		{
 			get
 			{
-				if (_AddonsDirectory == null)
+				if (string.IsNullOrEmpty(_AddonsDirectory))
 				{
                     AddonsDirectory = Path.Combine(Path.Combine(FileSystem.CheckPathString(Settings.Default.WowInstallDirectory), "Interface"), "Addons");
 				}
@@ -103,7 +103,7 @@ namespace PelriRex
 						_LocalLookup = new SortedDictionary<string, rssAddonItem>();
 						foreach (string d in Directory.GetDirectories(AddonsDirectory))
 						{
-							SetLocalAddonSource(d, GetAddonObject(d));
+							SetLocalAddonSource(Path.GetFileName(d), GetAddonObject(d));
 						}
 					}
 				}
@@ -189,7 +189,7 @@ namespace PelriRex
 			int m = Directory.GetFiles(backupDir, "backup???.xml.gz").Length;
 			if (m >= MAX_BACKUPS_TO_KEEP)
 			{
-				string sv = string.Format("backup{0:000}.xml.gz", MAX_BACKUPS_TO_KEEP);
+				string sv = string.Format("backup{0:000}.xml.gz", MAX_BACKUPS_TO_KEEP - 1);
 				File.Delete(Path.Combine(backupDir, sv));
 				m = MAX_BACKUPS_TO_KEEP - 1;
 			}
@@ -209,6 +209,8 @@ namespace PelriRex
 			{
 				using (GZipOutputStream sos = new GZipOutputStream(sw.BaseStream))
 				{
+					// sw closes the file; under Mono it cannot flush a stream the zip stream closed
+					sos.IsStreamOwner = false;
                     using (XmlWriter xw = new XmlTextWriter(sos, Encoding.UTF8))
 					{
 						xw.WriteStartDocument();
