@@ -11,7 +11,7 @@ mkdir -p "$1"
 wow="$(cd "$1" && pwd)"
 account="$wow/WTF/Account/PLAYER"
 mkdir -p "$wow/Interface/Addons" "$account/SavedVariables" "$account/Realm/Hero/SavedVariables"
-for sv in BagSorter OldRaidMod Blizzard_RaidUI; do
+for sv in BagSorter RaidFrames OldRaidMod Blizzard_RaidUI; do
 	echo "${sv}DB = {}" > "$account/SavedVariables/$sv.lua"
 	echo "${sv}DB = {}" > "$account/SavedVariables/$sv.lua.bak"
 	echo "${sv}PerCharDB = {}" > "$account/Realm/Hero/SavedVariables/$sv.lua"
