@@ -1672,9 +1672,16 @@ namespace LanlaVel.U4N.Forms
 				// if the mutex has been created, change ACL
 				if (createdNew == true)
 				{
-					MutexSecurity mutexSecurity = new MutexSecurity();
-					mutexSecurity.AddAccessRule(new MutexAccessRule("everyone", MutexRights.FullControl, AccessControlType.Allow));
-					xmlMutex.SetAccessControl(mutexSecurity);
+					try
+					{
+						MutexSecurity mutexSecurity = new MutexSecurity();
+						mutexSecurity.AddAccessRule(new MutexAccessRule("everyone", MutexRights.FullControl, AccessControlType.Allow));
+						xmlMutex.SetAccessControl(mutexSecurity);
+					}
+					catch
+					{
+						// the mutex keeps its default access rights
+					}
 				}
 				return xmlMutex;
 			}
