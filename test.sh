@@ -12,7 +12,7 @@ export PELRIREX_TEST_WOW="$(stubs/wow/make-wow.sh "$TMPDIR/wow")"
 port=$(python3 -c 'import socket; s = socket.socket(); s.bind(("127.0.0.1", 0)); print(s.getsockname()[1])')
 python3 stubs/files-server/serve.py "$port" "$TMPDIR/files-server" > "$TMPDIR/files-server.log" 2>&1 &
 server=$!
-trap 'kill $server 2>/dev/null' EXIT
+trap 'kill $server 2>/dev/null; rm -rf "$TMPDIR"' EXIT
 export PELRIREX_TEST_SERVER="http://127.0.0.1:$port"
 dotnet build PelriRex.sln
 until curl -sf "$PELRIREX_TEST_SERVER/mirrors.txt" > /dev/null; do sleep 0.2; done

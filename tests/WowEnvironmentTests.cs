@@ -67,6 +67,8 @@ namespace PelriRex.Tests
 
 			Assert.False(Directory.Exists(Path.Combine(GameFolder.Addons, "TestUninstall")));
 			Assert.True(File.Exists(Path.Combine(GameFolder.Trash, "TestUninstall", "Gone.lua")), feedback.ToString());
+			WowEnvironment.UninstallAddon("TestUninstall", feedback, queue, oLock);
+			Assert.Contains("FAILED", feedback.ToString());
 		}
 
 		[Fact]
@@ -88,7 +90,7 @@ namespace PelriRex.Tests
 
 				Assert.True(File.Exists(Path.Combine(GameFolder.Addons, "TestModule", "TestModule.toc")));
 				Assert.False(Directory.Exists(Path.Combine(GameFolder.Addons, "TestPack", "Modules", "TestModule")));
-				Assert.True(File.Exists(Path.Combine(GameFolder.Addons, "Skin", "Skin.xml")) == false);
+				Assert.False(Directory.Exists(Path.Combine(GameFolder.Addons, "Skin")));
 				Assert.DoesNotContain("Include", File.ReadAllText(Path.Combine(GameFolder.Addons, "TestPack", "modules.xml")));
 				Assert.Equal(new[] { "TestModule" }, queue);
 
