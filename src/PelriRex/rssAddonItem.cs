@@ -3,7 +3,6 @@
  * it to an add-on's source.wau. The add-on fields live in the wowaddon namespace; provides and
  * dependencies repeat and stay null when absent.
  */
-using System;
 using System.Xml;
 using System.Xml.Serialization;
 
