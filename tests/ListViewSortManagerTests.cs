@@ -16,8 +16,8 @@ namespace PelriRex.Tests
 			{
 				list.Columns.Add(title);
 			}
-			list.Items.Add(new ListViewItem(new[] { "10", "2026-03-01", "10.0.0.25", "fe80::10", "beta" }));
-			list.Items.Add(new ListViewItem(new[] { "9.5", "2025-12-31", "9.200.0.1", "fe80::9", "Alpha" }));
+			list.Items.Add(new ListViewItem(new[] { "10", "2026-03-01", "10.0.0.25", "fe80::a", "beta" }));
+			list.Items.Add(new ListViewItem(new[] { "9.5", "2025-12-31", "9.200.0.1", "fe80::10", "Alpha" }));
 			list.Items.Add(new ListViewItem(new[] { "100", "2026-01-15", "192.168.1.9", "2001:db8::1", "gamma" }));
 			sorter = new ListViewSortManager(list);
 			ColumnSortMode[] modes = { ColumnSortMode.Number, ColumnSortMode.DateTime, ColumnSortMode.IPAddress, ColumnSortMode.IPv6Address, ColumnSortMode.TextCaseInsensitive };
@@ -46,7 +46,7 @@ namespace PelriRex.Tests
 			sorter.Sort(2);
 			Assert.Equal(new[] { "9.200.0.1", "10.0.0.25", "192.168.1.9" }, Column(2));
 			sorter.Sort(3);
-			Assert.Equal(new[] { "2001:db8::1", "fe80::9", "fe80::10" }, Column(3));
+			Assert.Equal(new[] { "2001:db8::1", "fe80::a", "fe80::10" }, Column(3));
 			sorter.Sort(4);
 			Assert.Equal(new[] { "Alpha", "beta", "gamma" }, Column(4));
 		}

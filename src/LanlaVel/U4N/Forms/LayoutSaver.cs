@@ -751,7 +751,7 @@ namespace LanlaVel.U4N.Forms
 				if (assemblyInformationalVersionAttribute == null)
 				{
 					// get always at least 4 parts for the version
-					assemblyInformationalVersion = Assembly.GetExecutingAssembly().GetName().Version.ToString(4);
+					assemblyInformationalVersion = currentAssembly.GetName().Version.ToString(4);
 				}
 				else
 				{
@@ -1335,11 +1335,11 @@ namespace LanlaVel.U4N.Forms
 					}
 					if (boundaries.Equals(Rectangle.Empty) == false)
 					{
-						if ((component as Form).Left < 0)
+						if ((component as Form).Left < boundaries.Left)
 						{
 							(component as Form).Left = boundaries.Left;
 						}
-						if ((component as Form).Top < 0)
+						if ((component as Form).Top < boundaries.Top)
 						{
 							(component as Form).Top = boundaries.Top;
 						}

@@ -58,7 +58,7 @@ namespace LanlaVel.U4N.Forms
             public nint hbm;
             public int cchTextMax;
             public int fmt;
-            public int lParam;
+            public nint lParam;
             public int iImage;
             public int iOrder;
         };
@@ -657,7 +657,7 @@ namespace LanlaVel.U4N.Forms
                 {
                     string[] a = A.Split('.');
                     string[] b = B.Split('.');
-                    if (a.Length != 4 || a.Length != 4)
+                    if (a.Length != 4 || b.Length != 4)
                         throw new ArgumentException();
                     for (int i = 0; i <= 3; ++i)
                     {
@@ -682,10 +682,14 @@ namespace LanlaVel.U4N.Forms
             {
                 try
                 {
-                    string[] a = [IPAddress.Parse(A).ToString(), IPAddress.Parse(B).ToString()];
-                    int[] lastIndex = [a[0].LastIndexOf(':'), a[1].LastIndexOf(':')];
-                    int result = string.Compare(a[0].Substring(0, lastIndex[0]), a[1].Substring(0, lastIndex[1]), true);
-                    return result == 0 ? base.CompareStrings(a[0].Substring(lastIndex[0] + 1), a[1].Substring(lastIndex[1] + 1), ref error) : result;
+                    byte[] a = IPAddress.Parse(A).GetAddressBytes();
+                    byte[] b = IPAddress.Parse(B).GetAddressBytes();
+                    if (a.Length != 16 || b.Length != 16)
+                        throw new ArgumentException();
+                    int result = 0;
+                    for (int i = 0; result == 0 && i < 16; ++i)
+                        result = a[i].CompareTo(b[i]);
+                    return result;
                 }
                 catch
                 {
