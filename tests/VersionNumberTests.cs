@@ -31,6 +31,19 @@ namespace PelriRex.Tests
 			Assert.True(new VersionNumber(VersionNumber.ExternalsType.WITHOUT, 11, 0) < unknown12);
 			Assert.True(new VersionNumber(12, 1) < unknown12);
 			Assert.NotEqual(new VersionNumber(VersionNumber.ExternalsType.WITH, 12, 9), unknown12);
+			VersionNumber without12 = new VersionNumber(VersionNumber.ExternalsType.WITHOUT, 12, 5);
+			Assert.True(with12 > without12);
+			Assert.False(without12 > with12);
+		}
+
+		[Fact]
+		public void EqualityOperatorsTakeANullVersion()
+		{
+			VersionNumber none = null;
+
+			Assert.True(none == null);
+			Assert.False(none != null);
+			Assert.True(none != VersionNumber.NO_VERSION);
 		}
 
 		[Fact]

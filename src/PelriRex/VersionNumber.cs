@@ -3,7 +3,8 @@
  * bundles its externals. Parse builds instances from dotted text, and ToString renders them
  * plainly or with an externals marker. Every comparison, operator and Equals funnels into the
  * private instance Compare. It orders plain numbers when the externals flags match, and otherwise
- * ranks by major number and by whether the flag is known. Instances are immutable.
+ * ranks by major number, then known flags above unknown and WITH above WITHOUT. Instances are
+ * immutable.
  */
 using System;
 
@@ -69,8 +70,8 @@ namespace PelriRex
     #region Operators
     public static bool operator ==(VersionNumber a, VersionNumber b)
     {
-      // Dereferences a, so a must not be null; a null b counts as lesser.
-      return a.Compare(b) == compare.EQUAL;
+      // Two nulls are equal; a null b counts as lesser.
+      return object.ReferenceEquals(a, null) ? object.ReferenceEquals(b, null) : a.Compare(b) == compare.EQUAL;
     }
 
     public static bool operator >(VersionNumber a, VersionNumber b)
@@ -80,7 +81,7 @@ namespace PelriRex
 
     public static bool operator !=(VersionNumber a, VersionNumber b)
     {
-      return a.Compare(b) != compare.EQUAL;
+      return !(a == b);
     }
 
     public static bool operator <(VersionNumber a, VersionNumber b)
@@ -264,9 +265,8 @@ namespace PelriRex
       compare v = Compare(_Major, with._Major);
       if (v == compare.EQUAL)
       {
-        // On a major tie the version with a known flag ranks higher, and between WITH and WITHOUT
-        // the receiver is reported greater; for example 3.1 WITH against 3.9 UNKNOWN gives
-        // GREATER.
+        // On a major tie the version with a known flag ranks higher, and WITH ranks above WITHOUT;
+        // for example 3.1 WITH against 3.9 UNKNOWN gives GREATER.
         if (with._Externals == ExternalsType.UNKNOWN)
         {
           v = compare.GREATER;
@@ -277,7 +277,7 @@ namespace PelriRex
         }
         else
         {
-          v = compare.GREATER;
+          v = _Externals == ExternalsType.WITH ? compare.GREATER : compare.LESSER;
         }
       }
 
