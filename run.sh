@@ -6,7 +6,7 @@ set -e
 cd "$(dirname "$0")"
 exe=src/PelriRex/bin/Debug/net48/PelriRex.exe
 [ -f "$exe" ] || dotnet build PelriRex.sln
-[ -f stubs/shell32/libshell32.so ] || gcc -shared -fPIC -o stubs/shell32/libshell32.so stubs/shell32/shell32.c
+[ stubs/shell32/libshell32.so -nt stubs/shell32/shell32.c ] || gcc -shared -fPIC -o stubs/shell32/libshell32.so stubs/shell32/shell32.c
 port="${PELRIREX_SERVER_PORT:-8731}"
 server="http://127.0.0.1:$port"
 state="${XDG_DATA_HOME:-$HOME/.local/share}/PelriRex-stubs"

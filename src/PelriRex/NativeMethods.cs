@@ -18,7 +18,7 @@ namespace PelriRex
     const int FOF_NOERRORUI = 0x0400;
     const int FOF_NORECURSEREPARSE = 0x8000;
 
-    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Auto, Pack = 1)]
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Auto)]
 
     public struct SHFILEOPSTRUCT
     {

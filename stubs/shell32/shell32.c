@@ -19,7 +19,7 @@
 #define ERROR_NOT_SUPPORTED 50
 #define ERROR_PATH_NOT_FOUND 3
 
-#pragma pack(push, 1)
+/* the 64-bit shell's layout: each field at its natural alignment */
 typedef struct {
 	void *hwnd;
 	uint32_t wFunc;
@@ -30,7 +30,6 @@ typedef struct {
 	void *hNameMappings;
 	const char *lpszProgressTitle;
 } SHFILEOPSTRUCT;
-#pragma pack(pop)
 
 /* Creates each missing folder of path, as mkdir -p. */
 static int make_dirs(char *path)
