@@ -1,7 +1,9 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using ICSharpCode.SharpZipLib.GZip;
 using System.Linq;
+using System.Reflection;
 using ICSharpCode.SharpZipLib.Zip;
 using Xunit;
 
@@ -67,8 +69,24 @@ namespace PelriRex.Tests
 
 			Assert.False(Directory.Exists(Path.Combine(GameFolder.Addons, "TestUninstall")));
 			Assert.True(File.Exists(Path.Combine(GameFolder.Trash, "TestUninstall", "Gone.lua")), feedback.ToString());
-			WowEnvironment.UninstallAddon("TestUninstall", feedback, queue, oLock);
+			Assert.ThrowsAny<Exception>(() => WowEnvironment.UninstallAddon("TestUninstall", feedback, queue, oLock));
 			Assert.Contains("FAILED", feedback.ToString());
+		}
+
+		[Fact]
+		public void AnUninstalledAddonNoLongerProvidesItsLibraries()
+		{
+			rssAddonItem item = GameFolder.Item("TestProvider", "16");
+			item.provides = new[] { "LibTestProvided" };
+			WowEnvironment.InstallAddon(GameFolder.MakeZip("TestProvider", "TestProvider/TestProvider.toc", "toc"), "TestProvider", item, feedback, queue, oLock);
+			// as on a new start, the installed add-ons are read from the folder
+			typeof(WowEnvironment).GetField("_LocalLookup", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			WowEnvironment.LocalProviderAddon = null;
+			Assert.Equal("TestProvider", WowEnvironment.PartOfPackage("LibTestProvided"));
+
+			WowEnvironment.UninstallAddon("TestProvider", feedback, queue, oLock);
+
+			Assert.Null(WowEnvironment.PartOfPackage("LibTestProvided"));
 		}
 
 		[Fact]

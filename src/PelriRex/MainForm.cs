@@ -490,12 +490,25 @@ namespace PelriRex
 			{
 				return;
 			}
+			bool failed = false;
 			foreach (string name in names)
 			{
-				WowEnvironment.UninstallAddon(name, _Feedback, new List<string>(), oLock);
+				try
+				{
+					WowEnvironment.UninstallAddon(name, _Feedback, new List<string>(), oLock);
+				}
+				catch (Exception e)
+				{
+					// the failure is already in the log
+					Program.LogDbg(e.ToString());
+					failed = true;
+				}
 				Application.DoEvents();
 			}
-			Log(Resources.UninstallComplete);
+			if (!failed)
+			{
+				Log(Resources.UninstallComplete);
+			}
 			FillList();
 		}
 		#endregion

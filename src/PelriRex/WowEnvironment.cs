@@ -126,12 +126,12 @@ namespace PelriRex
 		{
 			get
 			{
-				if (_providerList == null)
+				lock(oLookLock)
 				{
-                    Program.LogDbg("Rebuilding Local Providers");
-					_providerList = new SortedDictionary<string, rssAddonItem>();
-					lock(oLookLock)
+					if (_providerList == null)
 					{
+                        Program.LogDbg("Rebuilding Local Providers");
+						_providerList = new SortedDictionary<string, rssAddonItem>();
 						foreach (rssAddonItem v in LocalLookup.Values)
 						{
 							if (v != null)
@@ -146,8 +146,8 @@ namespace PelriRex
 							}
 						}
 					}
+					return _providerList;
 				}
-				return _providerList;
 			}
 			set
 			{
@@ -433,13 +433,13 @@ namespace PelriRex
             Microsoft.Win32.RegistryKey r = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\Blizzard Entertainment\\World of Warcraft", false);
             if (r != null)
             {
-                return r.GetValue("InstallPath", string.Empty) as string;
+                using (r) return r.GetValue("InstallPath", string.Empty) as string;
             }
             // open key
             r = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\wow6432node\Blizzard Entertainment\World of Warcraft", false);
             if (r != null)
             {
-                return r.GetValue("InstallPath", string.Empty) as string;
+                using (r) return r.GetValue("InstallPath", string.Empty) as string;
             }
             #endregion
 			// no idea
@@ -765,7 +765,8 @@ namespace PelriRex
 			}
 			catch (Exception e)
 			{
-				feedback.WriteLine("FAILED" + e.Message);
+				feedback.WriteLine("FAILED: " + e.Message);
+				throw;
 			}
 		}
 		static readonly object oLookLock = new object();
