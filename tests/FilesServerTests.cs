@@ -66,6 +66,7 @@ namespace PelriRex.Tests
 			List<string> deps = BriraLinFilesServer.GetAddonDependancies(BriraLinFilesServer.FilesLookup["RaidFrames"]);
 
 			Assert.Equal(new[] { "BagSorter", "TooltipKit" }, deps);
+			Assert.Equal("BagSorter", BriraLinFilesServer.ProviderAddon["LibStub"].title);
 		}
 
 		[Fact]

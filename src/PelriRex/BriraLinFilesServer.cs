@@ -97,6 +97,7 @@ namespace PelriRex {
             }
 
             _FilesLookup = null;
+            _providerList = null;
             _WithExtFilesLookup = null;
             _WithoutExtFilesLookup = null;
             _FilesWithoutExtIndex = null;
@@ -171,17 +172,19 @@ namespace PelriRex {
 
     public static SortedDictionary<string, rssAddonItem> ProviderAddon {
       get {
-        if (_providerList == null) {
-          _providerList = new SortedDictionary<string, rssAddonItem>();
-          foreach (rssAddonItem addon in FilesLookup.Values) {
-            if (addon.provides != null) {
-              foreach (string prov in addon.provides) {
-                _providerList.Add(prov, addon);
-              } // foreach prov
-            } // if addon.provides != null
-          } // foreach addon
-        } // if _providerList == null
-        return _providerList;
+        lock (oLock) {
+          if (_providerList == null) {
+            _providerList = new SortedDictionary<string, rssAddonItem>();
+            foreach (rssAddonItem addon in FilesLookup.Values) {
+              if (addon.provides != null) {
+                foreach (string prov in addon.provides) {
+                  if (!_providerList.ContainsKey(prov)) _providerList.Add(prov, addon);
+                } // foreach prov
+              } // if addon.provides != null
+            } // foreach addon
+          } // if _providerList == null
+          return _providerList;
+        } // lock oLock
       } // get
     } // ProviderAddon
 
@@ -196,9 +199,10 @@ namespace PelriRex {
           if (_bWithExternals != value) {
             _FilesLookup = null;
             _FilesModeIndex = null;
+            _providerList = null;
           } // if _bWithExternals != value
+          _bWithExternals = value;
         } // lock oLock
-        _bWithExternals = value;
       } // set
     } // WithExternals
 
@@ -579,7 +583,7 @@ namespace PelriRex {
       rssAddonItem nextItem;
       foreach(XmlNode xn in xl) {
         nextItem = GetItemFromSource(xn);
-        item_list.Add(nextItem.title, nextItem);
+        if (nextItem != null) item_list.Add(nextItem.title, nextItem);
       } // foreach xn
       return item_list;
     } // LoadIndexFromXML
