@@ -63,11 +63,12 @@ namespace PelriRex
             contents = contents.Replace("\n\n", "\r");
 
             // Remove svn log preceding the last update if it exists.
-            if (contents.IndexOf("r" + string.Format("{0}", Addon.OldVersion.Major)) >= 0)
+            if (contents.IndexOf("r" + string.Format("{0} |", Addon.OldVersion.Major)) >= 0)
             {
-                // With an old major of 120, the text is cut at the first "r120" along with the one
-                // character before it, which leaves only the entries newer than the old revision.
-                return contents.Substring(0, contents.IndexOf("r"+string.Format("{0}", Addon.OldVersion.Major)) - 1).Split('\r');
+                // With an old major of 120, the text is cut at the first "r120 |" revision line
+                // along with the one character before it, if any, which leaves only the entries
+                // newer than the old revision.
+                return contents.Substring(0, Math.Max(0, contents.IndexOf("r"+string.Format("{0} |", Addon.OldVersion.Major)) - 1)).Split('\r');
             }
 
             return contents.Split('\r');
@@ -130,9 +131,10 @@ namespace PelriRex
                                     SubSection += "<li>" + WebUtility.HtmlEncode(Line) + "</li>";
                                 }
                             }
-                            // Closes the last open revision and ends the add-on's section;
+                            // Closes the last open revision, or lists the notes alone when the
+                            // file has no revision line, and ends the add-on's section;
                             // clearing SectionHeader lets the next add-on start fresh.
-                            Section = SectionHeader.Replace("%Changes%", SubSection) + Section + EndOfSectionInsert;
+                            Section = (SectionHeader == "" ? "<ul>%Changes%</ul>" : SectionHeader).Replace("%Changes%", SubSection) + Section + EndOfSectionInsert;
                             Modified += Section;
                             SectionHeader = "";
                         }

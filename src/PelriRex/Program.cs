@@ -108,7 +108,7 @@ namespace PelriRex
                 string[] cmdLineArgs = Environment.GetCommandLineArgs();
                 foreach (string arg in cmdLineArgs)
                 {
-                    string sLower = arg.Substring(1);
+                    string sLower = arg.Substring(1).ToLowerInvariant();
                     switch (sLower)
                     {
                         case "update":
