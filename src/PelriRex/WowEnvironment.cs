@@ -111,11 +111,11 @@ namespace PelriRex
 			}
 		}
 
-		internal static void SetLocalAddonSource(string s, rssAddonItem i)
+		internal static void SetLocalAddonSource(string addonName, rssAddonItem addonSource)
 		{
 			lock (oLookLock)
 			{
-				LocalLookup[s] = i;
+				LocalLookup[addonName] = addonSource;
 			}
 		}
 		private static SortedDictionary<string, rssAddonItem> _providerList = null;
@@ -132,15 +132,15 @@ namespace PelriRex
 					{
                         Program.LogDbg("Rebuilding Local Providers");
 						_providerList = new SortedDictionary<string, rssAddonItem>();
-						foreach (rssAddonItem v in LocalLookup.Values)
+						foreach (rssAddonItem addon in LocalLookup.Values)
 						{
-							if (v != null)
+							if (addon != null)
 							{
-                                if (v.provides != null)
+                                if (addon.provides != null)
 								{
-									foreach (string s in v.provides)
+									foreach (string prov in addon.provides)
 									{
-										if (!_providerList.ContainsKey(s)) _providerList.Add(s, v);
+										if (!_providerList.ContainsKey(prov)) _providerList.Add(prov, addon);
 									}
 								}
 							}
@@ -166,14 +166,14 @@ namespace PelriRex
 		internal static string BackupAddonConfiguration()
 		{
 			// get the list of addon directories
-			string[] d = Directory.GetDirectories(AddonsDirectory);
+			string[] addonDirectories = Directory.GetDirectories(AddonsDirectory);
 			// read in their source documents
 			StringBuilder sb = new StringBuilder();
-            foreach (string v in d)
+            foreach (string addonDirectory in addonDirectories)
 			{
 				{
 					// append the source file to the merged document
-					string local = Path.Combine(v, ADDON_SOURCE_INFO_FILE);
+					string local = Path.Combine(addonDirectory, ADDON_SOURCE_INFO_FILE);
 					if (File.Exists(local))
 					{
 						string src = File.ReadAllText(local);
@@ -186,14 +186,14 @@ namespace PelriRex
 			}
 			string backupDir = BackupDirectory;
 			FileSystem.EnsureDirExists(BackupDirectory);
-			int m = Directory.GetFiles(backupDir, "backup???.xml.gz").Length;
-			if (m >= MAX_BACKUPS_TO_KEEP)
+			int backupCount = Directory.GetFiles(backupDir, "backup???.xml.gz").Length;
+			if (backupCount >= MAX_BACKUPS_TO_KEEP)
 			{
-				string sv = string.Format("backup{0:000}.xml.gz", MAX_BACKUPS_TO_KEEP - 1);
-				File.Delete(Path.Combine(backupDir, sv));
-				m = MAX_BACKUPS_TO_KEEP - 1;
+				string oldestBackup = string.Format("backup{0:000}.xml.gz", MAX_BACKUPS_TO_KEEP - 1);
+				File.Delete(Path.Combine(backupDir, oldestBackup));
+				backupCount = MAX_BACKUPS_TO_KEEP - 1;
 			}
-			for (int i = m; i >= 0; i--)
+			for (int i = backupCount; i >= 0; i--)
 			{
 				string backupName = string.Format("backup{0:000}.xml.gz", i);
 				string newname = string.Format("backup{0:000}.xml.gz", i + 1);
@@ -355,8 +355,8 @@ namespace PelriRex
 
 			DirectoryInfo[] installedAddons = addons.GetDirectories();
 			List<string> importantNames = new List<string>(installedAddons.Length);
-			foreach (DirectoryInfo adno in installedAddons)
-				importantNames.Add(adno.Name);
+			foreach (DirectoryInfo installedAddon in installedAddons)
+				importantNames.Add(installedAddon.Name);
 			importantNames.Add("SavedVariables");
 
 			DirectoryInfo wtf = new DirectoryInfo(Path.Combine(Settings.Default.WowInstallDirectory, "WTF"));
@@ -493,20 +493,20 @@ namespace PelriRex
 				try
 				{
 					bool bHasPackableContent = (PseudoBatchFiles.GetFileListName(addonName) != null);
-					bool bCanBeUnpacked = (Directory.Exists(GetAddonDirectory(NOUNPACK_TRAILER)) || !Settings.Default.UnpackAddons);
+					bool bUnpackDisabled = (Directory.Exists(GetAddonDirectory(NOUNPACK_TRAILER)) || !Settings.Default.UnpackAddons);
 					bool bNoUnpackSpecified = (Directory.Exists(GetAddonDirectory(addonName + NOUNPACK_TRAILER)));
-					bool bCanBePacked = (Directory.Exists(GetAddonDirectory(NOPACK_TRAILER)));
+					bool bPackDisabled = (Directory.Exists(GetAddonDirectory(NOPACK_TRAILER)));
 					bool bNoPackOverride = (Directory.Exists(GetAddonDirectory(addonName + NOPACK_TRAILER)));
 					if (type == PackOperation.UNPACK)
 					{
-						if (bNoUnpackSpecified || bCanBeUnpacked)
+						if (bNoUnpackSpecified || bUnpackDisabled)
 						{
 							return false;
 						}
 					}
 					if (type == PackOperation.PACK)
 					{
-						if (bCanBePacked || bNoPackOverride)
+						if (bPackDisabled || bNoPackOverride)
 						{
 							return false;
 						}
@@ -557,15 +557,15 @@ namespace PelriRex
                     if (addonSource != null)
                     {
                         // is there a file version specified?
-                        VersionNumber z = BriraLinFilesServer.GetAddonRevision(addonSource);
-                        if (z > local)
+                        VersionNumber sourceRevision = BriraLinFilesServer.GetAddonRevision(addonSource);
+                        if (sourceRevision > local)
                         {
-                            local = z;
+                            local = sourceRevision;
                         }
                     }
                     // search changelog next
-                    string[] cl = Directory.GetFiles(location, "Changelog*.txt");
-                    foreach (string changelogName in cl)
+                    string[] changelogs = Directory.GetFiles(location, "Changelog*.txt");
+                    foreach (string changelogName in changelogs)
                     {
                         string name = Path.GetFileName(changelogName);
                         Match match = System.Text.RegularExpressions.Regex.Match(name, @"(?<=r)[\d\.]+\d");
@@ -641,7 +641,7 @@ namespace PelriRex
 							}
 						}
 					}
-					if (File.Exists(Path.Combine(GetAddonDirectory(addonName), "modules.xml")))
+					if (File.Exists(ModulesFile(addonName)))
 					{
 						using (TextWriterMessageWrapper modulesRemovalComment = new TextWriterMessageWrapper(Resources.RemovingReferencesToUnpackedModules, feedback))
 						{
@@ -716,23 +716,23 @@ namespace PelriRex
 					}
 				}
 				// delete all empty folders
-				List<string> did = new List<string>();
+				List<string> subDirectories = new List<string>();
 				foreach (DirectoryInfo di in addonDIR.GetDirectories("*", SearchOption.AllDirectories))
 				{
-					did.Add(di.FullName);
+					subDirectories.Add(di.FullName);
 				}
 				// backwards the list to visit subdirs first!
-				did.Sort();
-				did.Reverse();
+				subDirectories.Sort();
+				subDirectories.Reverse();
 				// visit the subdirs
-				for(int i=0; i<did.Count; ++i)
+				for(int i=0; i<subDirectories.Count; ++i)
 				{
 					// if the directory is empty -> remove it!
-					if (Directory.GetFileSystemEntries(did[i]).Length == 0)
+					if (Directory.GetFileSystemEntries(subDirectories[i]).Length == 0)
 					{
 						try
 						{
-							Directory.Delete(did[i]);
+							Directory.Delete(subDirectories[i]);
 						}
 						catch (Exception e)
 						{
