@@ -355,7 +355,7 @@ namespace PelriRex {
     } // GetAddonDependancies()
 
     public static VersionNumber GetAddonRevision(XmlNode xmlAddon) {
-      VersionNumber.ExternalsType bHasExternals = VersionNumber.ExternalsType.UNKNOWN;
+      VersionNumber.ExternalsType externals = VersionNumber.ExternalsType.UNKNOWN;
       string rev = null;
       string guid = null;
       foreach (XmlNode node in xmlAddon.ChildNodes) {
@@ -369,33 +369,33 @@ namespace PelriRex {
 
       if (guid != null) {
         if (guid.ToLowerInvariant().Contains(@"no-ext")) {
-          bHasExternals = VersionNumber.ExternalsType.WITHOUT;
+          externals = VersionNumber.ExternalsType.WITHOUT;
         }
         else {
-          bHasExternals = VersionNumber.ExternalsType.WITH;
+          externals = VersionNumber.ExternalsType.WITH;
         } // else Contains no-ext
       } // if guid != null
 
       if (rev != null) {
-        return VersionNumber.Parse(rev, bHasExternals);
+        return VersionNumber.Parse(rev, externals);
       } // if rev != null
 
       return VersionNumber.NO_VERSION;
     } // GetAddonRevision()
 
-    public static VersionNumber GetAddonRevision(rssAddonItem xmlAddon) {
-      VersionNumber.ExternalsType bHasExternals = VersionNumber.ExternalsType.UNKNOWN;
-      if (!string.IsNullOrEmpty(xmlAddon.guid)) {
-        if (xmlAddon.guid.ToLowerInvariant().Contains(@"no-ext")) {
-          bHasExternals = VersionNumber.ExternalsType.WITHOUT;
+    public static VersionNumber GetAddonRevision(rssAddonItem addonSource) {
+      VersionNumber.ExternalsType externals = VersionNumber.ExternalsType.UNKNOWN;
+      if (!string.IsNullOrEmpty(addonSource.guid)) {
+        if (addonSource.guid.ToLowerInvariant().Contains(@"no-ext")) {
+          externals = VersionNumber.ExternalsType.WITHOUT;
         }
         else {
-          bHasExternals = VersionNumber.ExternalsType.WITH;
+          externals = VersionNumber.ExternalsType.WITH;
         } // else Contains no-ext
       } // if guid not empty
 
-      if (!string.IsNullOrEmpty(xmlAddon.version)) {
-        return VersionNumber.Parse(xmlAddon.version, bHasExternals);
+      if (!string.IsNullOrEmpty(addonSource.version)) {
+        return VersionNumber.Parse(addonSource.version, externals);
       } // if version not empty
 
       return VersionNumber.NO_VERSION;
@@ -550,16 +550,16 @@ namespace PelriRex {
 
         // first, try a gzip stream
         try {
-          using (FileStream fo2 = new FileStream(fname, FileMode.Open))
-          using (GZipInputStream gzi = new GZipInputStream(fo2)) {
+          using (FileStream indexFile = new FileStream(fname, FileMode.Open))
+          using (GZipInputStream gzi = new GZipInputStream(indexFile)) {
             retVal.Load(gzi);
           }
           return retVal;
         }
         catch (Exception) {
           try {
-            using (FileStream fo2 = new FileStream(fname, FileMode.Open)) {
-              retVal.Load(fo2);
+            using (FileStream indexFile = new FileStream(fname, FileMode.Open)) {
+              retVal.Load(indexFile);
             }
             return retVal;
           }
