@@ -148,19 +148,17 @@ namespace PelriRex
 
     public string ToString(string format, IFormatProvider fp)
     {
-      string sRet;
       if (format == null)
       {
         // A zero minor is dropped, so 3.0 prints as 3.
         if (_Minor > 0)
         {
-          sRet = string.Format("{0}.{1}", _Major, _Minor);
+          return string.Format("{0}.{1}", _Major, _Minor);
         }
         else
         {
-          sRet = string.Format("{0}", _Major);
+          return string.Format("{0}", _Major);
         }
-        return sRet;
       }
       else if (format == "e")
       {
@@ -172,13 +170,12 @@ namespace PelriRex
         if (_Minor > 0)
         {
           // For 3.2 with WITHOUT externals this yields -3.2.
-          sRet = string.Format("{2}{0}.{1}", _Major, _Minor, EXT_STRS[(int)_Externals]);
+          return string.Format("{2}{0}.{1}", _Major, _Minor, EXT_STRS[(int)_Externals]);
         }
         else
         {
-          sRet = string.Format("{1}{0}", _Major, EXT_STRS[(int)_Externals]);
+          return string.Format("{1}{0}", _Major, EXT_STRS[(int)_Externals]);
         }
-        return sRet;
       }
       else if (format == "E")
       {
@@ -189,13 +186,12 @@ namespace PelriRex
         if (_Minor > 0)
         {
           // Uses the enum name, giving for example WITH Externals 3.2.
-          sRet = string.Format("{2} Externals {0}.{1}", _Major, _Minor, _Externals);
+          return string.Format("{2} Externals {0}.{1}", _Major, _Minor, _Externals);
         }
         else
         {
-          sRet = string.Format("{1} Externals {0}", _Major, _Externals);
+          return string.Format("{1} Externals {0}", _Major, _Externals);
         }
-        return sRet;
       }
       else
       {
@@ -242,8 +238,7 @@ namespace PelriRex
           minor = int.Parse(split[++i]);
         }
       }
-      VersionNumber vn = new VersionNumber(ext, major, minor);
-      return vn;
+      return new VersionNumber(ext, major, minor);
     }
 
     public override string ToString()
