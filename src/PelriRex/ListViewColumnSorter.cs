@@ -64,8 +64,8 @@ namespace PelriRex
 
       // A Tag lets a column sort by a stored value rather than its display text; non-string values
       // fall back to their own IComparable ordering, so a VersionNumber tag sorts by version.
-      Object xTag = lhs.Tag ?? lhs.Text as Object;
-      Object yTag = rhs.Tag ?? rhs.Text as Object;
+      Object xTag = lhs.Tag ?? lhs.Text;
+      Object yTag = rhs.Tag ?? rhs.Text;
       compareResult = ObjectCompare.Compare(xTag, yTag);
 
       // Calculate correct return value based on object comparison
