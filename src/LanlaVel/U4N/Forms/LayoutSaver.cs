@@ -97,7 +97,7 @@ namespace LanlaVel.U4N.Forms
 		#endregion
 
 		#region Attributes/Properties - Browsable
-		private string LAYOUTSAVER_FILENAME = "LayoutSaver.xml";
+		private string _LayoutFileName = LAYOUTSAVER_DEFAULT_FILENAME;
 		private const string LAYOUTSAVER_DEFAULT_FILENAME = "LayoutSaver.xml";
 
 		/// <summary>
@@ -157,11 +157,11 @@ namespace LanlaVel.U4N.Forms
 		{
 			get
 			{
-				return LAYOUTSAVER_FILENAME;
+				return _LayoutFileName;
 			}
 			set
 			{
-				LAYOUTSAVER_FILENAME = value;
+				_LayoutFileName = value;
 			}
 		}
 
@@ -369,7 +369,7 @@ namespace LanlaVel.U4N.Forms
 		public event AfterLayoutActionEventHandler AfterLayoutRestoring;
 		#endregion
 
-		#region ReceptorBase
+		#region IExtenderProvider Members
 		public bool CanExtend(object component)
 		{
 			return component is Form || component is ListView || component is Splitter || component is ListViewSortManager || component is SplitContainer || component is ToolStrip || component is TabControl;
@@ -903,11 +903,11 @@ namespace LanlaVel.U4N.Forms
 					else
 					{
 						// retrieve the Form
-						Form control = (component as Control).FindForm();
+						Form form = (component as Control).FindForm();
 						// if the Form exists
-						if (control != null && !String.IsNullOrEmpty(control.Name) && !String.IsNullOrEmpty((component as Control).Name))
+						if (form != null && !String.IsNullOrEmpty(form.Name) && !String.IsNullOrEmpty((component as Control).Name))
 						{
-							return String.Format("{0}.{1}", control.Name, (component as Control).Name);
+							return String.Format("{0}.{1}", form.Name, (component as Control).Name);
 						}
 					}
 				}
