@@ -709,8 +709,8 @@ namespace LanlaVel.U4N.Forms
                 if (_SortManager.ItemCompareHandlers == null) return 0;
                 try
                 {
-                    ItemCompareCause p = _SortColumn == _SortManager._SortColumn ? ItemCompareCause.SortOrderChanged : ItemCompareCause.SortColumnChanged;
-                    ItemCompareEventArgs e = new((ListViewItem)A, (ListViewItem)B, _SortColumn, p);
+                    ItemCompareCause cause = _SortColumn == _SortManager._SortColumn ? ItemCompareCause.SortOrderChanged : ItemCompareCause.SortColumnChanged;
+                    ItemCompareEventArgs e = new((ListViewItem)A, (ListViewItem)B, _SortColumn, cause);
                     _SortManager.ItemCompareHandlers(_SortManager, e);
                     return _SortManager.GetFinalResult(e.ComparisonResult, _SortColumn, A, B);
                 }

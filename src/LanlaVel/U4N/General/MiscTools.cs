@@ -357,8 +357,8 @@ namespace LanlaVel.U4N.General {
 				return null;
 
 			try {
-				byte[] decryptedBytes = Convert.FromBase64String(text);
-				byte[] bytes = customRijndaelManaged.CreateDecryptor().TransformFinalBlock(decryptedBytes, 0, decryptedBytes.Length);
+				byte[] encryptedBytes = Convert.FromBase64String(text);
+				byte[] bytes = customRijndaelManaged.CreateDecryptor().TransformFinalBlock(encryptedBytes, 0, encryptedBytes.Length);
 				return Encoding.UTF8.GetString(bytes);
 			} catch {
 				return null;
@@ -904,11 +904,11 @@ namespace LanlaVel.U4N.General {
 		/// <param name="enable">Whether to enable close button or not</param>
 		public static void SetCloseButtonStatus(IWin32Window window, bool enable) {
 			try {
-				IntPtr hWindow = MiscTools.GetSystemMenu(window.Handle, false);
-				if(hWindow == IntPtr.Zero)
+				IntPtr hMenu = MiscTools.GetSystemMenu(window.Handle, false);
+				if(hMenu == IntPtr.Zero)
 					throw new Exception("Cannot retrieve the system menu.");
 
-				if(MiscTools.EnableMenuItem(hWindow, SC_CLOSE, enable ? MF_ENABLED : MF_GRAYED) == -1)
+				if(MiscTools.EnableMenuItem(hMenu, SC_CLOSE, enable ? MF_ENABLED : MF_GRAYED) == -1)
 					throw new System.ComponentModel.Win32Exception(Marshal.GetLastWin32Error());
 
 				if(MiscTools.DrawMenuBar(window.Handle) == 0)
