@@ -155,11 +155,11 @@ namespace PelriRex
             }
         }
 
-        static void Application_ThreadException(object sender, ThreadExceptionEventArgs ex)
+        static void Application_ThreadException(object sender, ThreadExceptionEventArgs e)
         {
-            if (ex.Exception != null)
+            if (e.Exception != null)
             {
-                LogDbg(string.Format("Unhandled Exception\r\n{0}", ex.Exception.ToString()));
+                LogDbg(string.Format("Unhandled Exception\r\n{0}", e.Exception.ToString()));
             }
         }
     }
